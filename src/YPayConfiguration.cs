@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+
+namespace ZallaTix.Sdk.Models
+{
+    public class YPayConfiguration
+    {
+        [JsonProperty("server")]
+        public string Server => "https://pay.yandex.ru";
+        
+        [JsonProperty("authorization_token")]
+        public string AuthorizationToken => "YOUR_AUTHORIZATION_TOKEN";
+        
+        [JsonProperty("branch_id")]
+        public string BranchId { get; set; }
+        
+        [JsonProperty("order_mask")]
+        public string OrderPrefix { get; set; } = "iiko-integration"; 
+    }
+}
