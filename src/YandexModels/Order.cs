@@ -112,7 +112,7 @@ namespace ZallaTix.Sdk.Models.YandexModels
                     var stringValue = reader.Value?.ToString();
                     if (string.IsNullOrWhiteSpace(stringValue))
                     {
-                        return ReasonCode.UNKNOWN;
+                        return Enums.ReasonCode.UNKNOWN;
                     }
 
                     if (Enum.TryParse(stringValue, true, out ReasonCode value))
@@ -120,7 +120,7 @@ namespace ZallaTix.Sdk.Models.YandexModels
                         return value;
                     }
 
-                    return ReasonCode.UNKNOWN;
+                    return Enums.ReasonCode.UNKNOWN;
                 }
 
                 return base.ReadJson(reader, objectType, existingValue, serializer);

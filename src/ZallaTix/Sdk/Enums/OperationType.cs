@@ -1,0 +1,14 @@
+namespace ZallaTix.Sdk.Enums
+{
+    public enum OperationType
+    {
+        AUTHORIZE,
+        BIND_CARD,
+        REFUND,
+        CAPTURE,
+        VOID,
+        RECURRING,
+        PREPAYMENT,
+        SUBMIT
+    }
+}

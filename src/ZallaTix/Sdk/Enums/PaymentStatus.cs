@@ -1,0 +1,14 @@
+namespace ZallaTix.Sdk.Enums
+{
+    public enum PaymentStatus
+    {
+        PENDING,
+        AUTHORIZED,
+        CAPTURED,
+        VOIDED,
+        REFUNDED,
+        CONFIRMED,
+        PARTIALLY_REFUNDED,
+        FAILED
+    }
+}

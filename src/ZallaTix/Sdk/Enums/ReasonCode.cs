@@ -1,0 +1,8 @@
+namespace ZallaTix.Sdk.Enums
+{
+    public enum ReasonCode
+    {
+        UNKNOWN,
+        NOT_ENOUGH_FUNDS
+    }
+}

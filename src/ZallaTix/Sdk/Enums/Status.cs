@@ -1,0 +1,9 @@
+namespace ZallaTix.Sdk.Enums
+{
+    public enum Status
+    {
+        PENDING,
+        SUCCESS,
+        FAIL
+    }
+}
