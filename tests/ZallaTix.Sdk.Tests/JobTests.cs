@@ -44,6 +44,7 @@ namespace ZallaTix.Sdk.Tests
         public void Dispose()
         {
             _yandexPay.Dispose();
+            Directory.Delete(_configsDirectory, true);
         }
 
         [Fact]
