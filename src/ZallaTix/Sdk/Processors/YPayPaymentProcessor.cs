@@ -86,11 +86,11 @@ namespace ZallaTix.Sdk.Processors
                     _logger.Information("[{paymentProcessor}:{method}] Scan new token", nameof(YPayPaymentProcessor), nameof(Pay));
                 }
                 
-                var yMessageId = _yPayService.AddYOrderId(order, operationService).GetValueOrDefault(transactionId);
+                var yOrderId = _yPayService.AddYOrderId(order, operationService).GetValueOrDefault(transactionId);
                 
-                if (Payment(yMessageId, sum, token, paymentItem.Type.Name, _tokenSource.Token))
+                if (Payment(yOrderId, sum, token, paymentItem.Type.Name, _tokenSource.Token))
                 {
-                    if (CheckStatus(yMessageId, paymentItem.Type.Name, out var guestEmail, _tokenSource.Token,
+                    if (CheckStatus(yOrderId, paymentItem.Type.Name, out var guestEmail, _tokenSource.Token,
                             new []{ PaymentStatus.CAPTURED, PaymentStatus.CONFIRMED }))
                     {
                         try
@@ -132,7 +132,7 @@ namespace ZallaTix.Sdk.Processors
             }
         }
 
-        private bool Payment(Guid transactionId, decimal sum, string token, string paymentName, CancellationToken ct = default)
+        private bool Payment(Guid yOrderId, decimal sum, string token, string paymentName, CancellationToken ct = default)
         {
             const int maxRetryCount = 5;
             var isRetry = true;
@@ -145,7 +145,7 @@ namespace ZallaTix.Sdk.Processors
                 isRetry = false;
                 retryCount++;
 
-                payment = _yPayClient.Pay(transactionId, sum, token, ct)
+                payment = _yPayClient.Pay(yOrderId, sum, token, ct)
                     .ConfigureAwait(false)
                     .GetAwaiter()
                     .GetResult();
@@ -174,7 +174,7 @@ namespace ZallaTix.Sdk.Processors
             throw new YandexQuickPaymentException("PAYMENT_RETRY_LIMIT_EXCEEDED", $"Ошибка при оплате {paymentName} после {maxRetryCount} попыток");
         }
         
-        private bool CheckStatus(Guid transactionId, string paymentName, out string guestEmail, CancellationToken ct = default, params PaymentStatus[] statuses)
+        private bool CheckStatus(Guid yOrderId, string paymentName, out string guestEmail, CancellationToken ct = default, params PaymentStatus[] statuses)
         {
             Response<StatusResponse> responseStatus;
             
@@ -185,7 +185,7 @@ namespace ZallaTix.Sdk.Processors
                 {
                     do
                     {
-                        responseStatus = _yPayClient.CheckStatus(transactionId, linkedCts.Token).ConfigureAwait(false).GetAwaiter().GetResult();
+                        responseStatus = _yPayClient.CheckStatus(yOrderId, linkedCts.Token).ConfigureAwait(false).GetAwaiter().GetResult();
                         if (responseStatus == null)
                         {
                             throw new YandexQuickPaymentException("CONNECTION_ERROR", "Ошибка \"504\". Нет связи с ZallaTix\r\nПроверьте интернет-соединение");
@@ -250,17 +250,17 @@ namespace ZallaTix.Sdk.Processors
                 
                 var order = PluginContext.Operations.GetOrderById(orderId.Value);
 
-                var refundId = _yPayService.GetOrderId(order, PluginContext.Operations).GetValueOrDefault(transactionId);
+                var yOrderId = _yPayService.GetOrderId(order, PluginContext.Operations).GetValueOrDefault(transactionId);
 
                 paymentType = PluginContext.Operations.GetPaymentTypeById(paymentTypeId);
-                var refund = _yPayClient.Refund(refundId, sum, _tokenSource.Token)
+                var refund = _yPayClient.Refund(yOrderId, sum, _tokenSource.Token)
                     .ConfigureAwait(false)
                     .GetAwaiter()
                     .GetResult();
 
                 if (refund.StatusCode == 200)
                 {
-                    CheckStatus(refundId, paymentType.Name, out var _, _tokenSource.Token, PaymentStatus.REFUNDED);
+                    CheckStatus(yOrderId, paymentType.Name, out var _, _tokenSource.Token, PaymentStatus.REFUNDED);
                 }
                 else
                 {
