@@ -216,7 +216,7 @@ namespace ZallaTix.Sdk.Processors
 
                     throw new OperationCanceledException();
                 }
-                catch (OperationCanceledException oe)
+                catch (OperationCanceledException)
                 {
                     throw new YandexQuickPaymentException("PAYMENT_RETRY_LIMIT_EXCEEDED", "Ошибка при оплате " + paymentName);
                 }
@@ -238,9 +238,7 @@ namespace ZallaTix.Sdk.Processors
 #pragma warning restore CS1573
             IViewManager viewManager, IPaymentDataContext context)
         {
-#pragma warning disable SA1312
             IPaymentType paymentType = null;
-#pragma warning restore SA1312
             try
             {
                 if (orderId == null)
@@ -267,9 +265,7 @@ namespace ZallaTix.Sdk.Processors
                     throw new PaymentActionFailedException("Не удалось выполнить возврат для оплаты " + paymentType.Name + "\r\n" + refund.Reason, false);
                 }
             }
-#pragma warning disable CS0168
             catch (Exception ex)
-#pragma warning restore CS0168
             {
                 _logger.Error(ex, "Run ReturnPayment is failed");
                 throw new PaymentActionFailedException("Ошибка при оплате " + (paymentType?.Name ?? "Yandex quick pay"), false);
